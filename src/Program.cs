@@ -7,6 +7,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
+using System.Text;
 
 namespace PdfOperate
 {
@@ -128,29 +129,55 @@ namespace PdfOperate
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void StdNotify(ExitCode code)
         {
+            Console.WriteLine((int)code);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int CalculatePrivateKey(string input, string output)
         {
-            return 0;
+            try
+            {
+                using (Aes aes = Aes.Create())
+                {
+                    aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(Aes_Key));
+                    byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(input + output), new byte[16]);
+                    return BitConverter.ToInt32(cipher, 0) & Int32.MaxValue;
+                }
+            }
+            catch
+            {
+                return -1;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ConverterToSvg()
         {
+            new Document(ArgsList[0]).Save(ArgsList[1], SaveFormat.Svg);
             return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool MergePdf()
         {
+            Document document = new Document();
+            for (int i = 0; i < ArgsList.Count - 2; i++)
+            {
+                document.Pages.Add(new Document(ArgsList[i]).Pages);
+            }
+            document.Save(ArgsList[ArgsList.Count - 2]);
             return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ImageToPdf()
         {
+            Document document = new Document();
+            for (int i = 0; i < ArgsList.Count - 2; i++)
+            {
+                document.Pages.Add().Paragraphs.Add(new Image { File = ArgsList[i] });
+            }
+            document.Save(ArgsList[ArgsList.Count - 2]);
             return true;
         }
 
