@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Drawing.Imaging;
 using Aspose.Pdf;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
@@ -73,13 +71,13 @@ namespace PdfOperate
 
                 // The next-to-last argument is the output path, and its extension chooses the
                 // operation. ToLower lets ".PDF" match ".pdf".
-                switch (System.IO.Path.GetExtension(ArgsList[ArgsList.Count - 2]).ToLower())
+                switch (Path.GetExtension(ArgsList[ArgsList.Count - 2]).ToLower())
                 {
                     case ".pdf":
                         {
                             // For PDF output, the extension of the first argument decides between
                             // image conversion and merging.
-                            switch(System.IO.Path.GetExtension(ArgsList[0]).ToLower())
+                            switch(Path.GetExtension(ArgsList[0]).ToLower())
                             {
                                 case ".png":
                                 case ".jpg":
